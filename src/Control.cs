@@ -261,7 +261,7 @@ public class Control : MonoBehaviour
 			if (!RuntimeServices.EqualityOperator(temp, 0))
 				return temp;
 		}
-		ret = 0;
+		ret = 0f;
 		return ret;
 	}
 

@@ -44,7 +44,7 @@ public class Inputs : MonoBehaviour {
         // Any other Inputs already present means this copy destroys its own object, so the first
         // instance keeps the static state.
         Inputs[] ips = (Inputs[]) FindObjectsOfType(typeof(Inputs));
-        foreach (Inputs i in ips) if (i != this) Destroy(gameObject);
+        foreach (Inputs i in ips) if (i != this) { Destroy(gameObject); return; }
         DontDestroyOnLoad(gameObject);
 
         enableIpod = ipodEnableOnStart;
