@@ -316,7 +316,7 @@ public static class GUI {
     public static string click;
 
     private static bool Clicked (string text) {
-        if (click == null || click != text) return false;
+        if (click != text) return false;
         click = null;
         return true;
     }
