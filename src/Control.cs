@@ -42,6 +42,8 @@ public class Control : MonoBehaviour
 	public virtual void StopServer () {
 		Network.Disconnect();
 		enabled = false;
+		// FixedUpdate stops with the component, so it can no longer clear this.
+		activated = false;
 	}
 
 	public virtual void FixedUpdate () {
@@ -116,9 +118,8 @@ public class Control : MonoBehaviour
 				}
 			}
 		}
-		// New Joys are added only while fewer than one set per possible player exist, so
-		// reconnects within capacity keep adding sets up to that cap.
-		if (checkJoysticks.length < joysticks.Length * maxPlayers) {
+		// New Joys are added only for a slot that has none yet, up to one set per possible player.
+		if (checkJoysticks.length < joysticks.Length * maxPlayers && !HasJoys(index)) {
 			for (int i = 0; i < joysticks.Length; i++) {
 				checkJoysticks.Push(new Joys(joysticks[i]));
 				if (multiplayer) {
@@ -160,6 +161,15 @@ public class Control : MonoBehaviour
 			}
 		}
 		return 0;
+	}
+
+	private bool HasJoys (  int index) {
+		for (int i = 0; i < checkJoysticks.length; i++) {
+			// A slot's set is named after the first joystick, suffixed with the slot in multiplayer.
+			if (((Joys)checkJoysticks[i]).name == joysticks[0].name + (!multiplayer ? string.Empty : string.Empty + index))
+				return true;
+		}
+		return false;
 	}
 
 	public virtual void SetTarget(Component tar) {
@@ -269,9 +279,11 @@ public class Control : MonoBehaviour
 		// -2 signals "not a gyro axis" so GetAxis falls back to joysticks.
 		if (!multiplayer)
 			return nam == xaxis ? movement[0].x : nam == yaxis ? movement[0].y : nam == zaxis ? movement[0].z : -2;
-		// The last character is the player slot, so only slots 0–9 parse; a non-digit ending
-		// throws.
-		int i = System.Int32.Parse(nam.Substring(nam.Length - 1, 1));
+		// The last character is the player slot, so only slots 0–9 parse; a name with no slot
+		// digit is not a gyro axis.
+		int i;
+		if (!System.Int32.TryParse(nam.Substring(nam.Length - 1, 1), out i))
+			return -2;
 		string temp = nam.Substring(0, nam.Length - 1);
 		return temp == xaxis ? movement[i].x : temp == yaxis ? movement[i].y : temp == zaxis ? movement[i].z : -2;
 	}

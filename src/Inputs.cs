@@ -33,11 +33,12 @@ public class Inputs : MonoBehaviour {
 
     public static string keytoset = string.Empty;
     public static string lastInput = string.Empty;
+    public static string lastPressed = string.Empty;
 
     public static List<object> locks;
 
     public static int nrOfLocks;
-    private static bool loadFromPrefs;
+    private static bool loadFromPrefs = true;
 
     // Use this for initialization
     void  Start () {
@@ -85,14 +86,16 @@ public class Inputs : MonoBehaviour {
     }
 
     public void Init (string controls) {
-        // Any string of five characters or fewer, including the empty one when prefs are not
-        // loaded, falls back to the defaults.
+        // Any string of five characters or fewer, including the empty one when nothing is saved,
+        // falls back to the defaults.
         if(controls.Length>5) Load(controls);
         else Load(defaultcontrols);
     }
 
     public void Pressed (object name) {
         currentInput.Add(name);
+        // Every press is remembered here so that GetButtonDown can report it once.
+        lastPressed = (string)name;
     }
 
     public void ClearMe () {
@@ -160,11 +163,9 @@ public class Inputs : MonoBehaviour {
 
     public static bool GetButtonDown (object name) {
         if(Locked(name) != -1) return false;
-
-        if(currentInput.Count > 0) {
-            for(int i=0; i<currentInput.Count; i++) {
-                if(Equals(currentInput[i], name)) return true;
-            }
+        else if(Equals(lastPressed, name)) {
+            lastPressed = string.Empty;
+            return true;
         }
 
         int input = GetInputs(name);
@@ -378,8 +379,10 @@ public class Inputs : MonoBehaviour {
             if(enab != enableIpod) {
                 enableIpod = enab;
 
-                if(enableIpod) control.StartServer();
-                else control.StopServer();
+                if(control) {
+                    if(enableIpod) control.StartServer();
+                    else control.StopServer();
+                }
             }
             if(enableIpod) GUI.Label( new Rect(10, 185, 200, 30), "Address: "+ConnectionCode());
 
@@ -506,6 +509,6 @@ public class Inputs : MonoBehaviour {
         return control && control.activated;
     }
     public static string ConnectionCode () {
-        return enableIpod ? ToHex(control.GetComponent<NetworkView>().owner.ipAddress) : string.Empty;
+        return enableIpod && control ? ToHex(control.GetComponent<NetworkView>().owner.ipAddress) : string.Empty;
     }
 }

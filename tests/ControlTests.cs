@@ -28,6 +28,10 @@ public class ControlTests {
         Host.Disconnect(go, 7);
         Assert.False(control.activated);
         Assert.Equal(string.Empty, control.players[0]);
+        // A stopped server no longer runs FixedUpdate, yet its handheld reads as gone.
+        Host.Connect(go, 7);
+        control.StopServer();
+        Assert.False(Inputs.ControlActive());
     }
 
     [Fact]
@@ -48,6 +52,13 @@ public class ControlTests {
         control.ButtonPress("Fire", 1, Host.From(6));
         Assert.True(Inputs.GetButton("Fire1"));
         Assert.False(Inputs.GetButton("Fire0"));
+        // A name with no slot digit is no tilt axis.
+        Assert.Equal(0f, Inputs.GetAxis("Horizontal"));
+        // A reconnect keeps its slot's Joys, so a later slot still gets its own.
+        for (int i = 0; i < 2; i++) { Host.Disconnect(go, 6); Host.Connect(go, 6); }
+        Host.Connect(go, 8);
+        control.Joy("Joy0", 0, 1, Host.From(8));
+        Assert.Equal(1f, Inputs.GetAxis("Forward2"));
     }
 
     class Receiver : MonoBehaviour {

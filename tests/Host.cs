@@ -12,8 +12,9 @@ using Xunit;
 static class Host {
 
     public static GameObject Start (bool ipod) {
-        // A new scene: the last test's objects and frame are gone.
+        // A new scene: the last test's objects, saved bindings and frame are gone.
         foreach (Inputs old in (Inputs[])Object.FindObjectsOfType(typeof(Inputs))) Object.Destroy(old.gameObject);
+        PlayerPrefs.SetString("Inputs", string.Empty);
         Network.connections = new NetworkPlayer[0];
         Input.held.Clear();
         Input.down.Clear();
@@ -24,6 +25,7 @@ static class Host {
         GUI.click = null;
         GUI.drawn.Clear();
         Inputs.lastInput = string.Empty;
+        Inputs.lastPressed = string.Empty;
         return Scene(ipod, "Jump");
     }
 

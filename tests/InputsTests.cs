@@ -9,7 +9,12 @@ public class InputsTests {
         Assert.Equal("Jump;Space;32;W;119;101$Fire;F;102;;0;0$Right;D;100;RightArrow;275;0$Left;A;97;LeftArrow;276;0$Horizontal;2;3$Look;X;10;-1$", Inputs.Save());
         Assert.Same(go.GetComponent<Inputs>(), go.GetComponent<Control>().target);
         Assert.True(Network.isServer);
-        Host.Start(false);
+        // A restart loads the bindings that the last run saved.
+        Inputs.SetKey("Fire", KeyCode.S, "S");
+        PlayerPrefs.SetString("Inputs", Inputs.Save());
+        Object.Destroy(go);
+        Host.Scene(false, "Jump");
+        Assert.Equal("Fire;S;115;F;102;0", Inputs.inputs[1].Print());
         Assert.False(Network.isServer);
     }
 
@@ -49,6 +54,7 @@ public class InputsTests {
         // Pressed twice needs two releases.
         Assert.True(Inputs.GetButton("Fire"));
         Assert.True(Inputs.GetButtonDown("Fire"));
+        Assert.False(Inputs.GetButtonDown("Fire"));
         Assert.True(Inputs.GetButtonUp("Fire"));
         Assert.False(Inputs.GetButtonUp("Fire"));
         go.SendMessage("ClearMe");
