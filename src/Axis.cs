@@ -13,7 +13,6 @@ public class Axis
 	public Axis () {
 		name = string.Empty;
 		classname = "Axis";
-		name = string.Empty;
 		positive = 0;
 		negative = 0;
 	}

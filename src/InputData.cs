@@ -16,9 +16,6 @@ public class InputData
 		name = string.Empty;
 		primary = string.Empty;
 		secondary = string.Empty;
-		name = string.Empty;
-		primary = string.Empty;
-		secondary = string.Empty;
 		primarykeycode = KeyCode.None;
 		secondarykeycode = KeyCode.None;
 		tertiarykeycode = KeyCode.None;

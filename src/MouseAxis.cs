@@ -12,7 +12,6 @@ public class MouseAxis : Axis
 	public MouseAxis () {
 		direction = string.Empty;
 		sensitivity = 15.0f;
-		sensitivity = 15.0f;
 		classname = "MouseAxis";
 	}
 
