@@ -19,7 +19,7 @@ public class Axis
 
 	public virtual string Print () {
 		// Writes name;positive;negative; subclasses override this to change the fields.
-		return string.Concat(string.Concat(string.Concat(string.Concat(name, ";"), positive), ";"), negative);
+		return name + ";" + positive + ";" + negative;
 	}
 
 	/// <summary>

@@ -90,7 +90,7 @@ public class Control : MonoBehaviour
 				break;
 			}
 		}
-		Debug.Log(string.Concat(string.Concat(string.Empty + index, ":"), player.ToString()));
+		Debug.Log(index + ":" + player.ToString());
 		if (index != -1)
 			players[index] = player.ToString();
 		networkView.RPC("SetElements", RPCMode.Others, PrintElements());
@@ -138,7 +138,7 @@ public class Control : MonoBehaviour
 	public virtual string PrintElements () {
 		string temp = string.Empty;
 		for (int i = 0; i < gui.Length; i++) {
-			temp = string.Concat(temp, string.Concat(gui[i].Print(), "$"));
+			temp = temp + gui[i].Print() + "$";
 			Debug.Log(gui[i].Print());
 		}
 		return temp;
@@ -147,7 +147,7 @@ public class Control : MonoBehaviour
 	public virtual string PrintJoysticks () {
 		string temp = string.Empty;
 		for (int i = 0; i < joysticks.Length; i++)
-			temp = string.Concat(temp, string.Concat(joysticks[i].Print(string.Concat("Joy", i)), "$"));
+			temp = temp + joysticks[i].Print("Joy" + i) + "$";
 		return temp;
 	}
 

@@ -18,6 +18,6 @@ public class Element
 	public virtual string Print() {
 		// Fields are separated by ';'; only types containing "Slider" append two extra fields for
 		// x and y.
-		return string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(rect.x, ";"), rect.y), ";"), rect.width), ";"), rect.height) , ";"), type), ";"), funct), type.Contains("Slider") ? string.Concat(string.Concat(string.Concat(";", x), ";"), y) : string.Empty);
+		return rect.x + ";" + rect.y + ";" + rect.width + ";" + rect.height + ";" + type + ";" + funct + (type.Contains("Slider") ? ";" + x + ";" + y : string.Empty);
 	}
 }

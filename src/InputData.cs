@@ -23,6 +23,6 @@ public class InputData
 
 	public virtual string Print () {
 		// Key codes are written as their integer values, separated by ';'.
-		return string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(name, ";"), primary), ";"), (int)primarykeycode), ";"), secondary), ";"), (int)secondarykeycode), ";"), (int)tertiarykeycode);
+		return name + ";" + primary + ";" + (int)primarykeycode + ";" + secondary + ";" + (int)secondarykeycode + ";" + (int)tertiarykeycode;
 	}
 }

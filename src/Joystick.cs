@@ -22,7 +22,7 @@ public class Joystick
 		name = (string)RuntimeServices.Coerce(k, typeof(string));
 		// Emits x;flippedY;width;height;name;type, with y measured from the bottom of a 1000-unit
 		// space, e.g. y=100,h=200 gives 700.
-		return string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(rect.x, ";"), 1000 - (rect.y + rect.height)), ";"), rect.width), ";"), rect.height) , ";"), name), ";"), type);
+		return rect.x + ";" + (1000 - (rect.y + rect.height)) + ";" + rect.width + ";" + rect.height + ";" + name + ";" + type;
 	}
 
 	/// <summary>

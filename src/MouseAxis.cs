@@ -17,11 +17,11 @@ public class MouseAxis : Axis
 
 	public virtual float Get () {
 		// Reads Unity's "Mouse X"/"Mouse Y" style axes; sensitivity is not applied here.
-		return Input.GetAxis(string.Concat("Mouse ", direction)) * (!inverted ? 1 : -1);
+		return Input.GetAxis("Mouse " + direction) * (!inverted ? 1 : -1);
 	}
 
 	public override string Print () {
 		// Writes -1 when not inverted and 1 when inverted, the opposite of Get's multiplier.
-		return string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(name, ";"), direction), ";"), sensitivity), ";"), !inverted ? -1 : 1);
+		return name + ";" + direction + ";" + sensitivity + ";" + (!inverted ? -1 : 1);
 	}
 }
