@@ -245,49 +245,48 @@ public class Inputs : MonoBehaviour {
     public static void Load (string data) {
         // Records are split on "$" and fields on ";"; the field count alone decides the type: five
         // or more is an input, exactly four a mouse axis, two or three a plain axis.
-        string[] input = data.Split("$"[0]);
-        List<object> dataInputs = new List<object>();
-        List<object> dataAxis = new List<object>();
+        string[] input = data.Split('$');
+        List<InputData> dataInputs = new List<InputData>();
+        List<Axis> dataAxis = new List<Axis>();
 
         mouseAmount = 0;
-        object data2 = null;
         foreach(string s in input) {
-            data2 = s.Split(";"[0]);
-            if(((string[])data2).Length >= 5) {
+            string[] fields = s.Split(';');
+            if(fields.Length >= 5) {
                 InputData inp = new InputData();
-                inp.name = ((string[])data2)[0];
-                inp.primary = ((string[])data2)[1];
-                inp.primarykeycode = (KeyCode)int.Parse(((string[])data2)[2]);
-                inp.secondary = ((string[])data2)[3];
-                inp.secondarykeycode = (KeyCode)int.Parse(((string[])data2)[4]);
+                inp.name = fields[0];
+                inp.primary = fields[1];
+                inp.primarykeycode = (KeyCode)int.Parse(fields[2]);
+                inp.secondary = fields[3];
+                inp.secondarykeycode = (KeyCode)int.Parse(fields[4]);
                 // Five fields pass the length check, so the sixth field must also be there.
-                inp.tertiarykeycode = (KeyCode)int.Parse(((string[])data2)[5]);
+                inp.tertiarykeycode = (KeyCode)int.Parse(fields[5]);
                 dataInputs.Add(inp);
-            } else if(((string[])data2).Length >= 4) {
+            } else if(fields.Length >= 4) {
                 // Mouse axes are counted because the options screen treats the last mouseAmount
                 // entries of axis as mouse axes, which holds only if they come after the plain
                 // axes in the data.
                 mouseAmount++;
                 MouseAxis a = new MouseAxis();
                 Debug.Log(a.Class());
-                a.name = ((string[])data2)[0];
-                a.direction = ((string[])data2)[1];
-                a.sensitivity = float.Parse(((string[])data2)[2]);
-                a.inverted = ((string[])data2)[3] == "1" ? true : false;
+                a.name = fields[0];
+                a.direction = fields[1];
+                a.sensitivity = float.Parse(fields[2]);
+                a.inverted = fields[3] == "1";
                 dataAxis.Add(a);
-            } else if(((string[])data2).Length >= 2) {
+            } else if(fields.Length >= 2) {
                 Axis a = new Axis();
-                a.name = ((string[])data2)[0];
-                a.positive = int.Parse(((string[])data2)[1]);
-                a.negative = int.Parse(((string[])data2)[2]);
+                a.name = fields[0];
+                a.positive = int.Parse(fields[1]);
+                a.negative = int.Parse(fields[2]);
                 dataAxis.Add(a);
             }
         }
         // Loading replaces both arrays outright, discarding the previous bindings.
         inputs = new InputData[dataInputs.Count];
-        for(int i=0; i<dataInputs.Count; i++) inputs[i] = (InputData)dataInputs[i];
+        for(int i=0; i<dataInputs.Count; i++) inputs[i] = dataInputs[i];
         axis = new Axis[dataAxis.Count];
-        for(int i=0; i<dataAxis.Count; i++) axis[i] = (Axis)dataAxis[i];
+        for(int i=0; i<dataAxis.Count; i++) axis[i] = dataAxis[i];
     }
 
     public static void SetKey (object name) {
@@ -447,12 +446,12 @@ public class Inputs : MonoBehaviour {
     }
 
     public static string ToHex (object value) {
-        object split = ((string)value).Split(("."[0]));
+        string[] split = ((string)value).Split('.');
         string[] hexadecimal = new string[] {"0", "1", "2", "3", "4", "5", "6", "7", "8", "9", "A", "B", "C", "D", "E", "F"};
         string code = string.Empty;
 
-        for(int i=0; i<((string[])split).Length; i++) {
-            code += hexadecimal[Mathf.FloorToInt(int.Parse(((string[])split)[i])/16)] +""+ hexadecimal[int.Parse(((string[])split)[i])%16];
+        for(int i=0; i<split.Length; i++) {
+            code += hexadecimal[int.Parse(split[i])/16] + hexadecimal[int.Parse(split[i])%16];
         }
 
         return code;

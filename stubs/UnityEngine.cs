@@ -196,12 +196,6 @@ public struct Rect {
     }
 }
 
-public static class Mathf {
-    public static int FloorToInt (float f) {
-        return (int)Math.Floor(f);
-    }
-}
-
 public static class Debug {
     public static void Log (object message) {
         Console.WriteLine("[Debug.Log] " + message);
