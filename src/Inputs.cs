@@ -303,7 +303,7 @@ public class Inputs : MonoBehaviour {
             // The new key is first removed from every other binding so each key drives at most one
             // action.
             CheckKey((KeyCode)value);
-            inputs[nr].tertiarykeycode = (KeyCode)0;
+            inputs[nr].tertiarykeycode = KeyCode.None;
             // The old primary moves down to secondary and the tertiary is cleared, so an action
             // keeps the last two keys given.
             inputs[nr].secondarykeycode = inputs[nr].primarykeycode;
@@ -317,13 +317,13 @@ public class Inputs : MonoBehaviour {
         foreach(InputData i in inputs) {
             if(i.primarykeycode == value) {
                 i.primary = string.Empty;
-                i.primarykeycode = 0;
+                i.primarykeycode = KeyCode.None;
             }
             if(i.secondarykeycode == value) {
                 i.secondary = string.Empty;
-                i.secondarykeycode = 0;
+                i.secondarykeycode = KeyCode.None;
             }
-            if(i.tertiarykeycode == value) i.tertiarykeycode = 0;
+            if(i.tertiarykeycode == value) i.tertiarykeycode = KeyCode.None;
         }
     }
 
