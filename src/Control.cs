@@ -154,9 +154,9 @@ public class Control : MonoBehaviour
 	/// <summary>
 	/// Unknown senders map to slot 0, so they share the first player's input.
 	/// </summary>
-	public virtual int GetID( string whut) {
+	public virtual int GetID(  string player) {
 		for (int i = 0; i < players.Length; i++) {
-			if (players[i] == whut) {
+			if (players[i] == player) {
 				return i;
 			}
 		}
