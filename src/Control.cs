@@ -258,21 +258,19 @@ public class Control : MonoBehaviour
 
 	[Boo.Lang.DuckTyped]
 	public virtual object GetAxis (  string nam) {
-		object ret;
 		if (checkGyro) {
 			float temp = CheckGyro(nam);
 			if (temp != -2)
 				return temp;
 		}
 		for (int i = 0; i < checkJoysticks.length; i++) {
-			object temp = ((Joys)checkJoysticks[i]).Check(nam);
+			float temp = ((Joys)checkJoysticks[i]).Check(nam);
 			// Returns the first non-zero joystick value; if every matching stick reads 0, the
 			// result is 0.
-			if (!RuntimeServices.EqualityOperator(temp, 0))
+			if (temp != 0)
 				return temp;
 		}
-		ret = 0f;
-		return ret;
+		return 0f;
 	}
 
 	public virtual float CheckGyro (  string nam) {

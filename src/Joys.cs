@@ -31,8 +31,8 @@ public class Joys
 	/// Same lookup as Joystick.Check; a real zero reading looks like no match to callers.
 	/// </summary>
 	public virtual float Check(  object nam) {
-		if (!RuntimeServices.EqualityOperator(nam, horizontal)) {
-			if (!RuntimeServices.EqualityOperator(nam, vertical))
+		if (!Equals(nam, horizontal)) {
+			if (!Equals(nam, vertical))
 				return 0;
 			return y;
 		}

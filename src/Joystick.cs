@@ -29,8 +29,8 @@ public class Joystick
 	/// Returns x for the horizontal name, y for the vertical one, else 0.
 	/// </summary>
 	public virtual float Check(  object nam) {
-		if (!RuntimeServices.EqualityOperator(nam, horizontal)) {
-			if (!RuntimeServices.EqualityOperator(nam, vertical))
+		if (!Equals(nam, horizontal)) {
+			if (!Equals(nam, vertical))
 				return 0;
 			return y;
 		}
